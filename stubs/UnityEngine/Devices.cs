@@ -52,30 +52,29 @@ namespace UnityEngine
 
     public class BoxCollider : Component
     {
-        public Vector3 size = new Vector3(1, 1, 1);
+        const float half = 0.5f;
 
         internal float Distance(Vector3 origin, Vector3 direction)
         {
             Vector3 center = transform.position;
             float[] start = { origin.x - center.x, origin.y - center.y, origin.z - center.z };
             float[] step = { direction.x, direction.y, direction.z };
-            float[] half = { size.x / 2, size.y / 2, size.z / 2 };
             float near = 0;
             float far = float.MaxValue;
             bool inside = true;
             for (int i = 0; i < 3; i++)
             {
-                inside &= Math.Abs(start[i]) <= half[i];
+                inside &= Math.Abs(start[i]) <= half;
                 if (step[i] == 0)
                 {
-                    if (Math.Abs(start[i]) > half[i])
+                    if (Math.Abs(start[i]) > half)
                     {
                         return -1;
                     }
                     continue;
                 }
-                float enter = (-half[i] - start[i]) / step[i];
-                float leave = (half[i] - start[i]) / step[i];
+                float enter = (-half - start[i]) / step[i];
+                float leave = (half - start[i]) / step[i];
                 near = Math.Max(near, Math.Min(enter, leave));
                 far = Math.Min(far, Math.Max(enter, leave));
             }

@@ -128,7 +128,7 @@ namespace UnityEngine
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
             Dictionary<Object, Object> copies = new Dictionary<Object, Object>();
-            GameObject copy = Copy(original as GameObject ?? ((Component)original).gameObject, null, copies);
+            GameObject copy = Copy((GameObject)original, null, copies);
             foreach (KeyValuePair<Object, Object> pair in copies)
             {
                 if (pair.Key is Component && !(pair.Key is Transform))

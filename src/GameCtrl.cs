@@ -199,7 +199,7 @@ public class GameCtrl : MonoBehaviour {
             badMenu.SetActive(false);
 
             if(state == "Start" || state == "Continue"){
-                tempPuzleInd = (int)Random.Range(0.0f,(float)curPuzles.Count);
+                tempPuzleInd = (int)Random.Range(0.0f, curPuzles.Count);
             }
 
             tempPuzleObj = (GameObject) curPuzles[tempPuzleInd];
@@ -335,7 +335,7 @@ public class GameCtrl : MonoBehaviour {
         {
             GameObject[] curSectors = GameObject.FindGameObjectsWithTag("Sector");
 
-            int tempPartInd = (int)Random.Range(0.0f, (float)curParts.Length);
+            int tempPartInd = (int)Random.Range(0.0f, curParts.Length);
 
             foreach (GameObject tempSec in curSectors)
             {

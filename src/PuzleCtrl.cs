@@ -35,8 +35,8 @@ public class PuzleCtrl : MonoBehaviour
     {
         while (part.Count > 0)
         {
-            int tempPartInd = (int) Random.Range(0.0f, (float)part.Count);
-            int tempPointInd = (int) Random.Range(0.0f, (float)point.Count);
+            int tempPartInd = (int) Random.Range(0.0f, part.Count);
+            int tempPointInd = (int) Random.Range(0.0f, point.Count);
 
             PartCtrl tempPartScr = part[tempPartInd] as PartCtrl;
             Transform tempPointScr = point[tempPointInd] as Transform;

@@ -32,7 +32,7 @@ public class TimerCtrl : MonoBehaviour
     {
         curRoundTime = min_10 * 10 + min_1 + sec_10 / 10.0f + sec_1 / 100.0f;
 
-        if (timerStart && gameScr.puzleScr && curRoundTime < (float)gameScr.puzleScr.timeLimit)
+        if (timerStart && gameScr.puzleScr && curRoundTime < gameScr.puzleScr.timeLimit)
         {
             curRoundTimeText = min_10.ToString() + min_1.ToString() + ":" + sec_10.ToString() + sec_1.ToString();
 

@@ -205,7 +205,7 @@ public class GameCtrl : MonoBehaviour {
             tempPuzleObj = (GameObject) curPuzles[tempPuzleInd];
             
             curPuzleObj = Instantiate(tempPuzleObj, imgPos.position, Quaternion.identity) as GameObject;
-            puzleScr = curPuzleObj.GetComponent("PuzleCtrl") as PuzleCtrl;
+            puzleScr = curPuzleObj.GetComponent<PuzleCtrl>();
 
             for (int i = 0; i < bonuses.Length; i++)
             {

@@ -224,8 +224,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() where T : Component => components.OfType<T>().FirstOrDefault();
 
-        public Component GetComponent(string type) => components.Find(component => component.GetType().Name == type);
-
         public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.objects.FindAll(gameObject => gameObject.tag == tag && gameObject.activeInHierarchy).ToArray();
     }
 

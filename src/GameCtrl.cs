@@ -282,9 +282,8 @@ public class GameCtrl : MonoBehaviour {
                     messageFinal.text = "The game is finished!\nYour total game score: " + savTotalScore.ToString() + "\nResults are sent to the leader board!\nGood luck and success!";
 
                     savTotalTime *= 60;
-                    int itt = (int) savTotalTime;
 
-                    lbScr.AddScore(itt.ToString(), savTotalScore);
+                    lbScr.AddScore(((int)savTotalTime).ToString(), savTotalScore);
                 }
                 
                 finalMenu.SetActive(true);
@@ -386,8 +385,7 @@ public class GameCtrl : MonoBehaviour {
 
         roundTimeText.text = "Round time: " + curRoundTime.ToString("f2");
 
-        float tempRoundScore = (puzleScr.timeLimit - curRoundTime) * 60;
-        curRoundScore += (int)tempRoundScore;
+        curRoundScore += (int)((puzleScr.timeLimit - curRoundTime) * 60);
 
         messageText.color = colors[2];
         messageText.text = "+" + curRoundScore.ToString();
@@ -400,13 +398,11 @@ public class GameCtrl : MonoBehaviour {
 
         int savTotalScore = PlayerPrefs.GetInt("TotalScore");
         savTotalScore += curRoundScore;
-        int tempTotalScore = savTotalScore;
-        PlayerPrefs.SetInt("TotalScore", tempTotalScore);
+        PlayerPrefs.SetInt("TotalScore", savTotalScore);
 
         float savTotalTime = PlayerPrefs.GetFloat("TotalTime");
         savTotalTime += curRoundTime;
-        float tempTotalTime = savTotalTime;
-        PlayerPrefs.SetFloat("TotalTime", tempTotalTime);
+        PlayerPrefs.SetFloat("TotalTime", savTotalTime);
 
         curRoundScore = 0;
         
@@ -474,8 +470,7 @@ public class GameCtrl : MonoBehaviour {
 
         yield return scoreList;
 
-        int tempScr = PlayerPrefs.GetInt("TotalScore");
-        lbTexts[0] = tempScr.ToString();
+        lbTexts[0] = PlayerPrefs.GetInt("TotalScore").ToString();
         PlrTexts[0] = "Your score .......... ";
         
         int lineInd = 1;

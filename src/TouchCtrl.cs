@@ -34,8 +34,7 @@ public class TouchCtrl : MonoBehaviour
             {
                 if (hit.collider.tag == "Button" || hit.collider.tag == "Bonus")
                 {
-                    ButtonCtrl tempScr = hit.collider.GetComponent<ButtonCtrl>();
-                    tempScr.StartCoroutine("OnButtonDown");
+                    hit.collider.GetComponent<ButtonCtrl>().StartCoroutine("OnButtonDown");
                 }
                 else if (hit.collider.tag == "Part" && !partScr)
                 {
@@ -61,14 +60,11 @@ public class TouchCtrl : MonoBehaviour
             {
                 if (hit.collider.tag == "Sector")
                 {
-                    string comp = hit.collider.gameObject.name;
-
-                    if (partScr.name == comp)
+                    if (partScr.name == hit.collider.gameObject.name)
                     {
                         gameScr.StartCoroutine("GameSoundPlay", new Vector3(newPos.x, newPos.y, 1f));
                         partScr.transform.localPosition = new Vector3(partScr.transform.localPosition.x, partScr.transform.localPosition.y, 0);
-                        Vector3 tempFinPos = new Vector3(hit.transform.position.x, hit.transform.position.y, partScr.transform.position.z);
-                        partScr.finPos = tempFinPos;
+                        partScr.finPos = new Vector3(hit.transform.position.x, hit.transform.position.y, partScr.transform.position.z);
                         partScr.state = "Hit";
                         partScr.tag = "Fixed";
                     }

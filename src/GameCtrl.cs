@@ -475,9 +475,9 @@ public class GameCtrl : MonoBehaviour {
         
         int lineInd = 1;
         int lineLimit = 11;
-        foreach (var trs in scoreList)
+        foreach (var entry in scoreList)
         {
-            lbTexts[lineInd] = trs.score.ToString();
+            lbTexts[lineInd] = entry.score.ToString();
             PlrTexts[lineInd] = "\nPlr " + lineInd.ToString() + " score .......... ";
             lineInd++;
             if (lineInd >= lineLimit)

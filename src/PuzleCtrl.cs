@@ -39,9 +39,9 @@ public class PuzleCtrl : MonoBehaviour
             int tempPointInd = (int) Random.Range(0.0f, point.Count);
 
             PartCtrl tempPartScr = part[tempPartInd] as PartCtrl;
-            Transform tempPointScr = point[tempPointInd] as Transform;
+            Transform tempPoint = point[tempPointInd] as Transform;
 
-            tempPartScr.trgPos = tempPointScr.position;
+            tempPartScr.trgPos = tempPoint.position;
             tempPartScr.movSpd = partsSpeed;
 
             part.RemoveAt(tempPartInd);

@@ -5,11 +5,11 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class JobTests
+public class GameTests
 {
     StringWriter output = new StringWriter();
 
-    public JobTests()
+    public GameTests()
     {
         PlayerPrefs.DeleteAll();
         Console.SetOut(output);
@@ -81,7 +81,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J1_FirstStartSavesLevelZeroShowsDemoMenuAndPlaysMusic()
+    public void FirstStartSavesLevelZeroShowsDemoMenuAndPlaysMusic()
     {
         Open();
         InOrder("sound: music", "Start: Start game Novice");
@@ -90,14 +90,14 @@ public class JobTests
     }
 
     [Fact]
-    public void J2_LevelPanelsShowStatusOfSavedLevel()
+    public void LevelPanelsShowStatusOfSavedLevel()
     {
         Open(2);
         Assert.Equal(new[] { "Completed", "Completed", "Progress", "Blocked", "Blocked" }, Array.ConvertAll(Game.levelScr, level => level.statusText.text));
     }
 
     [Fact]
-    public void J3_RoundShowsLevelPuzzleDispersesPartsAndRunsTimer()
+    public void RoundShowsLevelPuzzleDispersesPartsAndRunsTimer()
     {
         Open();
         string puzle = Round();
@@ -111,7 +111,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J4_PartOnWrongSectorOffBoardAndOwnSector()
+    public void PartOnWrongSectorOffBoardAndOwnSector()
     {
         Open();
         Round();
@@ -124,7 +124,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J5_SolvedPuzzleShowsAndSavesScoresThenContinueGivesNextPuzzle()
+    public void SolvedPuzzleShowsAndSavesScoresThenContinueGivesNextPuzzle()
     {
         Open();
         string first = Solve("Start");
@@ -137,7 +137,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J6_TimeUpSendsPartsHomeAndRestartGivesSamePuzzle()
+    public void TimeUpSendsPartsHomeAndRestartGivesSamePuzzle()
     {
         Open();
         string puzle = Round();
@@ -152,7 +152,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J7_LevelUpIsSavedAndMenuLoadsNextLevel()
+    public void LevelUpIsSavedAndMenuLoadsNextLevel()
     {
         Open();
         SolveLevel();
@@ -165,7 +165,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J8_DemoEndOffersFullVersion()
+    public void DemoEndOffersFullVersion()
     {
         Open(1);
         SolveLevel();
@@ -179,7 +179,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J8_J9_FullGameEndAddsScoreToLeaderBoardHighestFirst()
+    public void FullGameEndAddsScoreToLeaderBoardHighestFirst()
     {
         Open(4, GameType.Full);
         Game.lbScr.AddScore("1", 5);
@@ -193,7 +193,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J10_IdlePlayerIsShownAFreePartAndItsSector()
+    public void IdlePlayerIsShownAFreePartAndItsSector()
     {
         Open();
         Round();
@@ -207,7 +207,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J11_PauseStopsTimerUntilResumed()
+    public void PauseStopsTimerUntilResumed()
     {
         Open();
         Round();
@@ -223,7 +223,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J12_FreezeHalvesTimerSpeedAndIsRefusedWhileFrozenOrSpent()
+    public void FreezeHalvesTimerSpeedAndIsRefusedWhileFrozenOrSpent()
     {
         Open();
         Round();
@@ -242,7 +242,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J12_ProtectCancelsPenaltiesAndMultiplierRaisesHitsForTheirTime()
+    public void ProtectCancelsPenaltiesAndMultiplierRaisesHitsForTheirTime()
     {
         Open();
         Round();
@@ -259,7 +259,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J13_MusicAndSoundSettingsAreKeptForNextStart()
+    public void MusicAndSoundSettingsAreKeptForNextStart()
     {
         Open();
         Play.Click("Music");
@@ -276,7 +276,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J14_FullVersionOpensItsAddress()
+    public void FullVersionOpensItsAddress()
     {
         Open();
         Play.Click("FullVersion");
